@@ -12,7 +12,7 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Class)]
     public class RequireComponent : Attribute
     {
         public readonly Type requiredType;
@@ -56,11 +56,10 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
             var copies = new Dictionary<Object, Object>();
-            var source = original as GameObject ?? ((Component)(Object)original).gameObject;
-            var copy = Copy(source, parent, copies);
+            var copy = Copy(original, parent, copies);
             foreach (var pair in copies)
             {
                 for (var type = pair.Key.GetType(); type != typeof(Object); type = type.BaseType)
@@ -75,7 +74,7 @@ namespace UnityEngine
                 }
             }
             copy.Awaken();
-            return (T)copies[original];
+            return copy;
         }
 
         private static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> copies)
