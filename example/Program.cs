@@ -22,6 +22,7 @@ namespace BeastBreaker.Example
             Console.WriteLine($"Shown: {string.Join(", ", ScoringScene.ShownViews())}");
 
             UnityEngine.Object.FindObjectsOfType<Button>()[0].onClick.Invoke();
+            EngineLoop.RunFrame();
             var avatarData = GlobalGameData.I.avatarData;
             Console.WriteLine($"After Return Home: renownLevel {avatarData.renownLevel}, renownExp {avatarData.renownExp}, scene {SceneManager.GetActiveScene().name}");
         }

@@ -15,6 +15,7 @@ namespace BeastBreaker.Example
         public static ScoringScreenViewController Build()
         {
             SceneManager.LoadScene("Scoring");
+            EngineLoop.RunFrame();
             var canvas = new GameObject("Canvas").transform;
             var controller = Add<ScoringScreenViewController>("ScoringScreen", canvas);
 

@@ -221,6 +221,7 @@ namespace UnityEngine
         public static void RunFrame() => Run(() =>
         {
             Time.time += Time.deltaTime;
+            SceneManagement.SceneManager.FinishLoading();
             foreach (var gameObject in GameObject.scene.ToArray())
                 gameObject.Awaken();
             foreach (var behaviour in Object.FindObjectsOfType<Behaviour>())
@@ -258,14 +259,26 @@ namespace UnityEngine.SceneManagement
         public string name;
     }
 
+    public enum LoadSceneMode
+    {
+        Single
+    }
+
     public static class SceneManager
     {
         private static Scene active;
+        private static string loading;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() => active;
 
-        public static void LoadScene(string sceneName)
+        public static void LoadScene(string sceneName) => loading = sceneName;
+
+        internal static void FinishLoading()
         {
+            if (loading == null)
+                return;
             foreach (var gameObject in GameObject.scene.ToArray())
             {
                 foreach (var component in gameObject.components)
@@ -279,7 +292,9 @@ namespace UnityEngine.SceneManagement
             GameObject.scene.Clear();
             DG.Tweening.Tween.running.Clear();
             UnityAsync.ConfiguredAwait.waiting.Clear();
-            active = new Scene { name = sceneName };
+            active = new Scene { name = loading };
+            loading = null;
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
     }
 }

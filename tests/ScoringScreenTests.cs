@@ -58,7 +58,18 @@ namespace BeastBreaker.Tests
             EngineLoop.RunFrame();
         }
 
-        private static void ClickReturnHome() => Object.FindObjectsOfType<Button>().Single().onClick.Invoke();
+        private static void ClickReturnHome()
+        {
+            EngineLoop.Run(() => Object.FindObjectsOfType<Button>().Single().onClick.Invoke());
+            EngineLoop.RunFrame();
+        }
+
+        private class MainMapReceiver : MonoBehaviour, ISceneDataReceiver
+        {
+            public SceneData data;
+
+            public void OnReceivedData(SceneData data) => this.data = data;
+        }
 
         [Fact]
         public void VictoryListsTheShownStatsAndFadesTheViewsInOneAfterAnother()
@@ -128,8 +139,10 @@ namespace BeastBreaker.Tests
             ReceiveVictory();
             EngineLoop.RunFrame();
             PressAnyKey();
+            Object.FindObjectsOfType<CollectedMotesView>().Single().Skip();
 
             Assert.False(controller.enabled);
+            Assert.Equal(0.125f, ScoringScene.Fill("MoteFill"));
             Assert.Empty(victoryViews.Except(ScoringScene.ShownViews()));
             Assert.Equal(13375 / 20000f, ScoringScene.Fill("RenownMeter"));
             Assert.Contains("TotalRenown: 13375", ScoringScene.ShownTexts());
@@ -153,11 +166,16 @@ namespace BeastBreaker.Tests
             GlobalGameData.I.avatarData.renownExp = 15000;
             Receive(EndCondition.PlayerDied, new[] { Stat(0, 0.05f, 3) }, Stat(1, 0.0625f, 3));
             ScoringScene.PlayUntilDone(controller);
+            MainMapReceiver receiver = null;
+            void AddReceiver(Scene scene, LoadSceneMode mode) => receiver = new GameObject("Receiver").AddComponent<MainMapReceiver>();
+            SceneManager.sceneLoaded += AddReceiver;
             ClickReturnHome();
+            SceneManager.sceneLoaded -= AddReceiver;
 
             Assert.Equal((0, 15000), (GlobalGameData.I.avatarData.renownLevel, GlobalGameData.I.avatarData.renownExp));
             Assert.Equal("MainMap", SceneManager.GetActiveScene().name);
-            Assert.Empty(Object.FindObjectsOfType<Component>());
+            Assert.Equal(EndCondition.PlayerDied, receiver.data.GetData<BattleData>().endCondition);
+            Assert.All(Object.FindObjectsOfType<Component>(), x => Assert.Same(receiver.gameObject, x.gameObject));
         }
 
         [Fact]

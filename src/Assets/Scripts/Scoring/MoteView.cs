@@ -57,6 +57,8 @@ namespace BeastBreaker.Scoring
 
             for (var i = 0; i < remainingMotes; i++)
                 onMoteCountIncrease?.Invoke(moteData);
+            remainingMotes = 0;
+            moteCountFill.fillAmount = moteData.startMoteCount.percent;
         }
     }
 }

@@ -15,9 +15,15 @@ namespace BeastBreaker.Shared
 
         public void TransitionToScene(SceneID sceneID, SceneData sceneData)
         {
+            void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+            {
+                SceneManager.sceneLoaded -= OnSceneLoaded;
+                foreach (var receiver in Object.FindObjectsOfType<MonoBehaviour>().OfType<ISceneDataReceiver>())
+                    receiver.OnReceivedData(sceneData);
+            }
+
+            SceneManager.sceneLoaded += OnSceneLoaded;
             SceneManager.LoadScene(sceneID.ToString());
-            foreach (var receiver in Object.FindObjectsOfType<MonoBehaviour>().OfType<ISceneDataReceiver>())
-                receiver.OnReceivedData(sceneData);
         }
     }
 }
