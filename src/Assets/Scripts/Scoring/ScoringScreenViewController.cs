@@ -84,8 +84,7 @@ namespace BeastBreaker.Scoring
 
         private void DebugPlay()
         {
-            var globalGameData = GlobalGameData.I;
-            globalGameData.NewGame();
+            GlobalGameData.I.NewGame();
 
             var expeditionData = new ExpeditionData { renownReward = 10000 };
 
@@ -118,8 +117,7 @@ namespace BeastBreaker.Scoring
                 }
             };
 
-            var sceneData = new SceneData(expeditionData, trackingData, battleData);
-            OnReceivedData(sceneData);
+            OnReceivedData(new SceneData(expeditionData, trackingData, battleData));
         }
 
         private async void PlayAnimation()
