@@ -274,13 +274,13 @@ namespace BeastBreaker.Scoring
             playerDiedTextFader.gameObject.SetActive(battleData.endCondition == EndCondition.PlayerDied);
             beastRampagedTextFader.gameObject.SetActive(battleData.endCondition == EndCondition.BeastRampaged);
             
-            var collectedSparksStat = battleData.stats.FirstOrDefault(x => x.id == 3);
+            var collectedMotesStat = battleData.stats.FirstOrDefault(x => x.id == 3);
 
             var collectedMotes = new []
             {
                 new MoteData
                 {
-                    addedMoteCount = collectedSparksStat?.amount ?? 0,
+                    addedMoteCount = collectedMotesStat?.amount ?? 0,
                     sparkCount = new Resources.Resource(0, -1, false),
                     startMoteCount = new Resources.Resource(0, 8, false)
                 }
